@@ -63,8 +63,7 @@ public class AI : MonoBehaviour
 	private float lastTimeScale;
 
 	/// <summary>
-	/// -9999 on x marks "no speed stored". A vector's magnitude is never negative, so the checks
-	/// against -9999 below always let the park branch through and never let the restore branch run.
+	/// -9999 on x marks "no speed stored".
 	/// </summary>
 	private Vector3 lastSpeed = new Vector3(-9999f, 0f, 0f);
 
@@ -239,13 +238,13 @@ public class AI : MonoBehaviour
 				// This line parks the rival once it is more than 80 ahead of the player. The rival
 				// is held at the level height with zero velocity, and its velocity is stored in
 				// lastSpeed.
-				if (!(lastSpeed.magnitude < -9999f))
+				if (lastSpeed.x == -9999f)
 				{
 					lastSpeed = rigidBody.velocity;
 					rigidBody.velocity = Vector3.zero;
 				}
 			}
-			else if (me.position.z > player.transform.position.z + 75f && !(lastSpeed.magnitude >= -9999f))
+			else if (me.position.z > player.transform.position.z + 75f && lastSpeed.x != -9999f)
 			{
 				RaycastHit hitInfo2 = default(RaycastHit);
 				if (!Physics.Raycast(me.position, Vector3.down, out hitInfo2, 9999f))
