@@ -18,20 +18,11 @@ public static class Program
         Scenes.Register();
         Engine.Boot(args.Length > 0 ? args[0] : "title");
         string line;
-        while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+        while (!Engine.QuitRequested && (line = Console.ReadLine()) != null && line.Trim() != "quit")
         {
-            string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0 || words[0].StartsWith("#"))
-            {
-                continue;
-            }
-            if (words[0] == "quit")
-            {
-                break;
-            }
             try
             {
-                Command(words);
+                Command(line);
             }
             catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
             {
@@ -40,10 +31,14 @@ public static class Program
         }
     }
 
-    static void Command(string[] words)
+    /// <summary>Carries out one typed line; a blank line or one starting with # does nothing.</summary>
+    public static void Command(string line)
     {
-        switch (words[0])
+        string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        switch (words.Length == 0 || words[0].StartsWith("#") ? "#" : words[0])
         {
+            case "#":
+                break;
             case "hold":
             case "release":
                 foreach (string key in words.Skip(1))
