@@ -75,7 +75,7 @@ public static class Scenes
                 crate.AddComponent<Hitable>().hitArea = hitArea;
             }, false).gameObject).GetComponent<SubLevel>(),
             Engine.Prefab(Piece("Rail", t => Box(Make("Rail", t, new Vector3(4f, 0.25f, 40f), "grindable"), Vector3.zero, new Vector3(0.4f, 0.5f, 30f)), false).gameObject).GetComponent<SubLevel>(),
-            Engine.Prefab(Piece("Cross", t => Vehicle("Cross Car", t, new Vector3(-11f, 0.5f, 50f), 90f, new Vector3(4f, 1.5f, 2f)).AddComponent<HCar>(), false).gameObject).GetComponent<SubLevel>()
+            Engine.Prefab(Piece("Cross", t => Vehicle(t, new Vector3(-11f, 0.5f, 50f), 90f, new Vector3(4f, 1.5f, 2f)).AddComponent<HCar>(), false).gameObject).GetComponent<SubLevel>()
         };
         SubLevel finish = Engine.Prefab(Piece("Finish", null, true).gameObject).GetComponent<SubLevel>();
 
@@ -161,7 +161,7 @@ public static class Scenes
         for (int i = 0; i < 8; i++)
         {
             bool left = i % 2 == 0;
-            Vehicle("Car", null, new Vector3(left ? -2.25f : 2.25f, 0.5f, 20f + 7f * i), left ? 180f : 0f, new Vector3(2f, 1.5f, 4f)).AddComponent<Car>();
+            Vehicle(null, new Vector3(left ? -2.25f : 2.25f, 0.5f, 20f + 7f * i), left ? 180f : 0f, new Vector3(2f, 1.5f, 4f)).AddComponent<Car>();
         }
 
         GameObject cam = Make("Main Camera", null, new Vector3(0f, 6.5f, -8f), "MainCamera");
@@ -182,21 +182,24 @@ public static class Scenes
         Box(Make("Wall", root.transform, new Vector3(-15.5f, 0f, 40f)), new Vector3(0f, 3f, 0f), new Vector3(1f, 6f, 80f));
         Box(Make("Wall", root.transform, new Vector3(15.5f, 0f, 40f)), new Vector3(0f, 3f, 0f), new Vector3(1f, 6f, 80f));
         GameObject trigger = Make("Trigger", root.transform, new Vector3(0f, 0f, 10f));
-        Box(trigger, new Vector3(0f, 5f, 0f), new Vector3(30f, 20f, 2f), true);
+        Box(trigger, new Vector3(0f, 20f, 0f), new Vector3(30f, 50f, 2f), true);
         trigger.AddComponent<SubLevelTrigger>().isFinish = isFinish;
         extras?.Invoke(root.transform);
         return piece;
     }
 
-    /// <summary>A car: body, collider, wheels, horn and a bumper ahead of it.</summary>
-    static GameObject Vehicle(string name, Transform parent, Vector3 at, float yaw, Vector3 size)
+    /// <summary>
+    /// A car named and tagged "car" (as Car.Respawn, CarBumper and SubLevelPool look for it), with its
+    /// collider and horn; its child "car" holds the body and wheels; a bumper lies ahead of it.
+    /// </summary>
+    static GameObject Vehicle(Transform parent, Vector3 at, float yaw, Vector3 size)
     {
-        GameObject root = Make(name, parent, at, "car");
+        GameObject root = Make("car", parent, at, "car");
         root.transform.eulerAngles = new Vector3(0f, yaw, 0f);
         root.AddComponent<Rigidbody>();
+        Box(root, new Vector3(0f, 0.75f, 0f), size);
         root.AddComponent<AudioSource>().clip = new AudioClip { name = "horn" };
-        GameObject body = Make("car", root.transform, Vector3.zero, "car");
-        Box(body, new Vector3(0f, 0.75f, 0f), size);
+        GameObject body = Make("car", root.transform, Vector3.zero);
         GameObject paint = Make("Body", body.transform, Vector3.zero);
         paint.AddComponent<MeshRenderer>();
         paint.AddComponent<RandomMat>().mats = new[] { Paint("red"), Paint("blue"), Paint("white") };
@@ -249,7 +252,7 @@ public static class Scenes
     static GameObject Flash(string name, Transform parent)
     {
         GameObject flash = Image(name, parent, 0.5f, 0.5f).gameObject;
-        flash.AddComponent<FadeAndHide>();
+        flash.AddComponent<FadeAndHide>().growth = 1f;
         flash.SetActive(false);
         return flash;
     }

@@ -60,12 +60,13 @@ public class RiderTests : Session
         Play("run 1.5");
         Assert.True(Hud.score > 0);
         Assert.True(Player.turbo > 0f);
-        Play("run 1", "press Space", "run 1.2", "hold RightArrow", "press Space", "run 0.1");
+
+        Race(prefs: ("Score", 1000));
+        Play("hold UpArrow", "run 6", "press Space", "run 1.2", "hold RightArrow", "press Space", "run 0.1");
         Assert.StartsWith("HeelFlip\n", Text("Trick"));
-        int score = Hud.score;
         Play("run 1");
         Assert.True(Player.doll.active);
-        Assert.Equal(score - 500, Hud.score);
+        Assert.Equal(500, Hud.score);
     }
 
     [Theory]

@@ -66,11 +66,11 @@ public abstract class Session
 
     protected static SubLevelPool Pool => Camera.main.GetComponent<SubLevelPool>();
 
-    /// <summary>Puts the pool's piece of that name at z and shows it, as a trigger ahead does.</summary>
+    /// <summary>Puts the pool's piece of that name at z, 0.01 lower, and shows it, as a trigger ahead does.</summary>
     protected static SubLevel Place(string name, float z)
     {
         SubLevel piece = Pool.SubLevels.First(p => p.name.StartsWith(name));
-        piece.transform.position = new Vector3(0f, 0f, z);
+        piece.transform.position = new Vector3(0f, -0.01f, z);
         piece.gameObject.SetActive(true);
         return piece;
     }

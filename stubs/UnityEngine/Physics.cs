@@ -102,7 +102,8 @@ namespace UnityEngine
 
         /// <summary>
         /// The nearest solid box, grown by the radius, that the ray enters within the distance; a box
-        /// that holds the origin is skipped. The point lies on the box itself.
+        /// that holds the origin inside it is skipped, one whose surface holds it is hit there. The
+        /// point lies on the box itself.
         /// </summary>
         static bool Cast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float distance)
         {
@@ -121,7 +122,7 @@ namespace UnityEngine
                 bool inside = true;
                 for (int axis = 0; axis < 3; axis++)
                 {
-                    inside &= origin[axis] >= min[axis] && origin[axis] <= max[axis];
+                    inside &= origin[axis] > min[axis] && origin[axis] < max[axis];
                     if (Mathf.Abs(dir[axis]) < 1E-09f)
                     {
                         if (origin[axis] < min[axis] || origin[axis] > max[axis])
