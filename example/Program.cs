@@ -109,7 +109,7 @@ public static class Program
         foreach (GameObject g in shown)
         {
             GUIText text = (GUIText)g.GetComponent(typeof(GUIText));
-            if (text && text.text != "")
+            if (text)
             {
                 Console.WriteLine("  " + g.name + ": " + text.text.Replace("\n", " | "));
             }

@@ -146,6 +146,7 @@ namespace UnityEngine
         {
             held.Clear();
             heldBefore.Clear();
+            mousePosition = Vector3.zero;
             click = false;
             touchAt = null;
             touch = null;
