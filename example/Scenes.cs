@@ -66,18 +66,18 @@ public static class Scenes
         Piece("Start Piece", null, false);
         SubLevel[] pieces =
         {
-            Engine.Prefab(Piece("Street", null, false).gameObject).GetComponent<SubLevel>(),
-            Engine.Prefab(Piece("Obstacle", t =>
+            Prefab(Piece("Street", null, false)),
+            Prefab(Piece("Obstacle", t =>
             {
                 GameObject crate = Make("Crate", t, new Vector3(-5f, 0.5f, 40f));
                 Box(crate, Vector3.zero, Vector3.one);
                 crate.AddComponent<Rigidbody>().mass = 10f;
                 crate.AddComponent<Hitable>().hitArea = hitArea;
-            }, false).gameObject).GetComponent<SubLevel>(),
-            Engine.Prefab(Piece("Rail", t => Box(Make("Rail", t, new Vector3(4f, 0.25f, 40f), "grindable"), Vector3.zero, new Vector3(0.4f, 0.5f, 30f)), false).gameObject).GetComponent<SubLevel>(),
-            Engine.Prefab(Piece("Cross", t => Vehicle(t, new Vector3(-11f, 0.5f, 50f), 90f, new Vector3(4f, 1.5f, 2f)).AddComponent<HCar>(), false).gameObject).GetComponent<SubLevel>()
+            }, false)),
+            Prefab(Piece("Rail", t => Box(Make("Rail", t, new Vector3(4f, 0.25f, 40f), "grindable"), Vector3.zero, new Vector3(0.4f, 0.5f, 30f)), false)),
+            Prefab(Piece("Cross", t => Vehicle(t, new Vector3(-11f, 0.5f, 50f), 90f, new Vector3(4f, 1.5f, 2f)).AddComponent<HCar>(), false))
         };
-        SubLevel finish = Engine.Prefab(Piece("Finish", null, true).gameObject).GetComponent<SubLevel>();
+        SubLevel finish = Prefab(Piece("Finish", null, true));
 
         GameObject hudObject = Make("HUD", null, Vector3.zero);
         GUIControl hud = hudObject.AddComponent<GUIControl>();
@@ -185,6 +185,12 @@ public static class Scenes
         Box(trigger, new Vector3(0f, 20f, 0f), new Vector3(30f, 50f, 2f), true);
         trigger.AddComponent<SubLevelTrigger>().isFinish = isFinish;
         extras?.Invoke(root.transform);
+        return piece;
+    }
+
+    static SubLevel Prefab(SubLevel piece)
+    {
+        Engine.Prefab(piece.gameObject);
         return piece;
     }
 
