@@ -249,13 +249,16 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public void SendMessage(string methodName, SendMessageOptions options)
+        public void SendMessage(string methodName, SendMessageOptions options) => SendToScripts(methodName);
+
+        /// <summary>Calls a message on each of this object's scripts that has it.</summary>
+        internal void SendToScripts(string message, params object[] args)
         {
             foreach (Component c in components.ToArray())
             {
                 if (c is MonoBehaviour script)
                 {
-                    Engine.Send(script, methodName);
+                    Engine.Send(script, message, args);
                 }
             }
         }

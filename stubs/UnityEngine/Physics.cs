@@ -328,13 +328,7 @@ namespace UnityEngine
             {
                 if (g.active && g.inScene)
                 {
-                    foreach (Component c in g.components.ToArray())
-                    {
-                        if (c is MonoBehaviour script)
-                        {
-                            Engine.Send(script, message, argument);
-                        }
-                    }
+                    g.SendToScripts(message, argument);
                 }
             }
         }
