@@ -14,7 +14,6 @@ public static class Program
     public static void Main(string[] args)
     {
         Scenes.Mobile = args.Contains("mobile");
-        Scenes.UsePlayer3 = args.Contains("player3");
         Scenes.Register();
         Engine.Boot(args.Length > 0 ? args[0] : "title");
         string line;

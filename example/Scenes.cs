@@ -10,9 +10,6 @@ public static class Scenes
     /// <summary>Gives the rider isMobile (touch play).</summary>
     public static bool Mobile;
 
-    /// <summary>Gives the rider Player3 instead of Player.</summary>
-    public static bool UsePlayer3;
-
     static readonly string[] Bones = { "Hips", "Spine", "Head", "Cap", "Board" };
 
     static readonly float[] RivalX = { -6f, 6f, -8f, 8f, -10f };
@@ -125,7 +122,7 @@ public static class Scenes
         GameObject rider = Racer("Player", "Player", new Vector3(0f, 0.5f, 2f));
         rider.AddComponent<AudioSource>();
         Transform camTarget = Make("Cam Target", rider.transform, new Vector3(0f, 1.5f, 0f)).transform;
-        dynamic player = UsePlayer3 ? rider.AddComponent<Player3>() : (Component)rider.AddComponent<Player>();
+        Player player = rider.AddComponent<Player>();
         player.guiControl = hud;
         player.switcher = Rig(rider.transform);
         player.snow = Make("Snow", rider.transform, Vector3.zero).AddComponent<ParticleSystem>();
@@ -142,10 +139,7 @@ public static class Scenes
         player.landSound = new AudioClip { name = "land" };
         player.fallSound = new AudioClip { name = "fall" };
         player.isMobile = Mobile;
-        if (!UsePlayer3)
-        {
-            player.lanes = new[] { -6f, -4f, -2f, 0f, 2f, 4f, 6f };
-        }
+        player.lanes = new[] { -6f, -4f, -2f, 0f, 2f, 4f, 6f };
 
         for (int i = 0; i < RivalX.Length; i++)
         {

@@ -161,25 +161,4 @@ public class RiderTests : Session
         Assert.Equal(6f, At(Rider).x);
         Assert.Equal(6, Player.wantedLane);
     }
-
-    [Fact]
-    public void Player3SlidesOlliesSpinsFlipsAndCrashes()
-    {
-        Race("player3");
-        Player3 player = Rider.GetComponent<Player3>();
-        Play("hold UpArrow", "run 3", "hold LeftArrow", "run 0.5", "release LeftArrow");
-        Assert.Equal(-5f, At(Rider).x, 0);
-        Assert.Equal(0f, Rider.transform.eulerAngles.y);
-        Play("press Space", "hold RightArrow", "run 0.6", "press Space", "run 0.1");
-        Assert.StartsWith("180 HeelFlip\n", Text("Trick"));
-        Play("release RightArrow", "run 2");
-        Assert.True(Hud.score > 0);
-        Place("Rail", 80f);
-        Put(Rider, 4f, 0.5f, 95f);
-        Play("run 1");
-        Assert.True(player.doll.active);
-        Play("release UpArrow", "run 2.1");
-        Assert.False(player.doll.active);
-        Assert.Equal(0f, At(Rider).x);
-    }
 }

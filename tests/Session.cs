@@ -23,7 +23,6 @@ public abstract class Session
     protected void Boot(string scene, string flags = "", int level = 1, int seed = 1, params (string key, int value)[] prefs)
     {
         Scenes.Mobile = flags.Contains("mobile");
-        Scenes.UsePlayer3 = flags.Contains("player3");
         UnityEngine.Random.seed = seed;
         PlayerPrefs.DeleteAll();
         PlayerPrefs.SetInt("levelSelect", level);
