@@ -68,7 +68,7 @@ public static class Scenes
             {
                 GameObject crate = Make("Crate", t, new Vector3(-5f, 0.5f, 40f));
                 Box(crate, Vector3.zero, Vector3.one);
-                crate.AddComponent<Rigidbody>().mass = 10f;
+                crate.AddComponent<Rigidbody>();
                 crate.AddComponent<Hitable>().hitArea = hitArea;
             }, false)),
             Prefab(Piece("Rail", t => Box(Make("Rail", t, new Vector3(4f, 0.25f, 40f), "grindable"), Vector3.zero, new Vector3(0.4f, 0.5f, 30f)), false)),
@@ -112,7 +112,7 @@ public static class Scenes
         hud.paws = paws;
 
         GameObject bonus = Make("bonus", null, new Vector3(0f, 2f, 70f));
-        Box(bonus, Vector3.zero, new Vector3(2f, 2f, 2f), true);
+        Box(bonus, Vector3.zero, new Vector3(2f, 4f, 2f), true);
         SpecialCam special = bonus.AddComponent<SpecialCam>();
         special.slowMoCam = Make("slowMoCam", bonus.transform, Vector3.zero);
         special.speedBoost = Make("speedBoost", bonus.transform, Vector3.zero);

@@ -9,21 +9,20 @@ public class WorldTests : Session
     static string[] Shown(GameObject g) => Enumerable.Range(0, g.transform.childCount).Select(g.transform.GetChild).Where(c => c.gameObject.active).Select(c => c.name).ToArray();
 
     [Theory]
-    [InlineData(1, "slowMoCam")]
-    [InlineData(3, "speedBoost")]
-    [InlineData(0, "shield")]
-    [InlineData(2, "rocket")]
+    [InlineData(0, "slowMoCam")]
+    [InlineData(27, "speedBoost")]
+    [InlineData(10, "shield")]
+    [InlineData(6, "rocket")]
     public void RidingThroughTheBonusGivesItsPowerUp(int seed, string shown)
     {
         Race();
-        Play("hold UpArrow", "run 2");
-        GameObject bonus = Named("bonus");
-        bonus.SetActive(false);
-        Put(bonus, 0f, 1f, At(Rider).z + 5f);
         UnityEngine.Random.seed = seed;
-        bonus.SetActive(true);
+        Named("Start Piece").GetComponent<SubLevel>().Triggered();
+        GameObject bonus = Named("bonus");
         Assert.Equal(new[] { shown }, Shown(bonus));
-        Play("run 0.6");
+        Play("hold UpArrow", "run 2");
+        Put(Rider, At(bonus).x, At(Rider).y, At(Rider).z);
+        Play("run 4");
         Assert.True(At(bonus).y > 9999f);
         if (shown == "slowMoCam")
         {
@@ -328,6 +327,9 @@ public class WorldTests : Session
         Assert.Equal(10f, Player.speed, 1);
         Assert.Equal(950, Hud.score);
         Assert.True(crate.rigidbody.velocity.magnitude > 0.5f);
+        Play("run 1");
+        Assert.False(Player.doll.active);
+        Assert.Equal(950, Hud.score);
         piece.gameObject.SetActive(false);
         piece.gameObject.SetActive(true);
         Assert.Equal(new Vector3(-5f, 0.5f, 40f).ToString(), crate.transform.localPosition.ToString());
