@@ -25,7 +25,7 @@ public static class Program
             }
             catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
             {
-                Console.WriteLine("? " + line + " (commands: hold KEY..., release KEY..., press KEY, click NAME, click X Y, touch X Y, untouch, focus on|off, run SECONDS, screen, quit)");
+                Console.WriteLine("? " + line + " (commands: hold KEY..., release KEY..., press KEY, click NAME, click X Y, point NAME, point X Y, touch X Y, untouch, focus on|off, run SECONDS, screen, quit)");
             }
         }
     }
@@ -52,8 +52,9 @@ public static class Program
                 Engine.Frame(FrameLength);
                 break;
             case "click":
+            case "point":
                 Vector2 at = words.Length == 3 ? new Vector2(Number(words[1]), Number(words[2])) : Centre(words[1]);
-                Engine.Mouse(at.x, at.y, true);
+                Engine.Mouse(at.x, at.y, words[0] == "click");
                 Engine.Frame(FrameLength);
                 break;
             case "touch":
@@ -99,8 +100,9 @@ public static class Program
     }
 
     /// <summary>
-    /// Every active GUIText, the visible buttons, gauges and other images, and a status line with the
-    /// scene, the time scale, the rider and the rivals.
+    /// Every active GUIText, the visible buttons (the lit one marked *), gauges and other images, a
+    /// status line with the scene, the time scale, the rider and the rivals, and in the race what lies
+    /// on the road within 100 ahead of the rider.
     /// </summary>
     static void PrintScreen()
     {
@@ -114,7 +116,7 @@ public static class Program
             }
         }
         Console.WriteLine("  buttons: " + string.Join(" ", shown.Select(g => (Button)g.GetComponent(typeof(Button))).Where(b => b)
-            .Select(b => b.name + (b.guiTexture.texture == b.disabledImg ? "(locked)" : ""))));
+            .Select(b => b.name + (b.guiTexture.texture == b.disabledImg ? "(locked)" : "") + (b.guiTexture.color.a == 1f ? "*" : ""))));
         GameObject[] images = shown.Where(g => g.GetComponent(typeof(GUITexture)) && !g.GetComponent(typeof(Button))).ToArray();
         Console.WriteLine("  gauges: " + string.Join(" ", images.Where(g => g.name == "turboBar")
             .Select(g => g.transform.parent.name + "=" + ((GUITexture)g.GetComponent(typeof(GUITexture))).pixelInset.width)));
@@ -136,5 +138,18 @@ public static class Program
             status += " | rivals z " + string.Join(" ", rivals.Select(r => r.transform.position.z.ToString("0.0")));
         }
         Console.WriteLine(status);
+        if (rider)
+        {
+            float z = rider.transform.position.z;
+            Console.WriteLine("  road: " + string.Join(" ", shown
+                .Where(g => g.tag == "car" || g.tag == "grindable" || g.GetComponent(typeof(Hitable)) || g.name == "bonus")
+                .Where(g => g.transform.position.z >= z && g.transform.position.z <= z + 100f && g.transform.position.y < 100f)
+                .OrderBy(g => g.transform.position.z)
+                .Select(g => (g.name == "bonus" ? Bonus(g) : g.name) + " (" + g.transform.position.x.ToString("0.0") + ", " + g.transform.position.z.ToString("0.0") + ")")));
+        }
     }
+
+    /// <summary>The bonus, the power-up that it shows and its height.</summary>
+    static string Bonus(GameObject bonus) => "bonus " + string.Join(" ", Enumerable.Range(0, bonus.transform.childCount)
+        .Select(bonus.transform.GetChild).Where(c => c.gameObject.active).Select(c => c.name)) + " y " + bonus.transform.position.y.ToString("0.0");
 }

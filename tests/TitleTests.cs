@@ -81,7 +81,7 @@ public class TitleTests : Session
         Assert.Equal(4, PlayerPrefs.GetInt("post1", 4));
         GUITexture option = GameObject.Find("option").GetComponent<GUITexture>();
         Assert.Equal((-30f, -30f, 60f, 60f), (option.pixelInset.x, option.pixelInset.y, option.pixelInset.width, option.pixelInset.height));
-        Play("click option");
+        Play("point option");
         Assert.Equal(1f, option.color.a);
         Assert.Equal(0.25f, GameObject.Find("pelderen").GetComponent<GUITexture>().color.a);
         Play("click google-play-logo", "click pelderen");
