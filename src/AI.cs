@@ -384,7 +384,7 @@ public class AI : MonoBehaviour
 		anim.CrossFade((!isGoofy) ? "Ollie" : "OllieGoofy", 0.2f);
 		// The spin halts only when close to ground and the heading is within 5 degrees of 0 or 180
 		// modulo 180.
-		if (Physics.Raycast(me.position, -me.up, 1f) && Mathf.DeltaAngle(me.eulerAngles.y % 180f, 180f) < 5f)
+		if (Physics.Raycast(me.position, -me.up, 1f) && (me.eulerAngles.y % 180f < 5f || me.eulerAngles.y % 180f > 175f))
 		{
 			return;
 		}
@@ -409,7 +409,7 @@ public class AI : MonoBehaviour
 			obj = RuntimeServices.Coerce(obj, typeof(string));
 		}
 		animation.CrossFade((string)obj, 0.1f);
-		if (Physics.Raycast(me.position, -me.up, 1f) && Mathf.DeltaAngle(me.eulerAngles.y % 180f, 180f) < 5f)
+		if (Physics.Raycast(me.position, -me.up, 1f) && (me.eulerAngles.y % 180f < 5f || me.eulerAngles.y % 180f > 175f))
 		{
 			return;
 		}
@@ -440,7 +440,7 @@ public class AI : MonoBehaviour
 
 	public virtual void OnTriggerEnter(Collider hit)
 	{
-		if (hit.tag == "grindable")
+		if (hit.tag == "grindable" && !(command == new Action(Falling)))
 		{
 			command = new Action(Grinding);
 		}

@@ -236,9 +236,10 @@ public class Car : MonoBehaviour
         }
         else
         {
-            // There is no return on this path, so the code below still runs and shows the car at y
-            // = 9999. The coroutine retries 0.1 s later.
+            // The coroutine retries 0.1 s later; until then respawning stays true and the mesh
+            // hidden.
             this.StartCoroutine(this.RespawnFailed());
+            return;
         }
 
         rotation = this.me.rotation;

@@ -247,10 +247,15 @@ public class GUIControl : MonoBehaviour
             trick.color = Color.red;
         }
         scoreGain = 0f;
-        // The result colour stays visible for one second of scaled time before the text clears.
+        // The result colour stays visible for one second of scaled time before the text clears,
+        // unless a new trick has been shown since.
+        string shown = trick.text;
         yield return new WaitForSeconds(1f);
-        trick.text = string.Empty;
-        trick.gameObject.SetActive(false);
+        if (trick.text == shown)
+        {
+            trick.text = string.Empty;
+            trick.gameObject.SetActive(false);
+        }
     }
 
     public virtual void UpdateTurboBar(float turbo)

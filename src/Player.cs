@@ -339,9 +339,8 @@ public class Player : MonoBehaviour
                 iconPos.y = 0.88f;
                 icon.transform.position = iconPos;
             }
-            // Stops the board from rolling backwards. Fall itself sets z to -1 before zeroing
-            // velocity, so the ragdoll push is not fought.
-            if (command != new Action(Fall))
+            // Stops the board from rolling backwards, in every state except Falling.
+            if (command != new Action(Falling))
             {
                 if (rigidBody.velocity.z < 0)
                 {
@@ -955,7 +954,7 @@ public class Player : MonoBehaviour
     
     public virtual void OnTriggerEnter(Collider hit)
     {
-        if (hit.tag == "grindable")
+        if (hit.tag == "grindable" && command != new Action(Falling) && command != new Action(Hover))
         {
             command = new Action(this.Grinding);
         }
@@ -1127,8 +1126,7 @@ public class Player : MonoBehaviour
         ((SmoothFollow)Camera.main.GetComponent(typeof(SmoothFollow))).target = camTarget;
         DollFall();
         Vector3 fallVelocity = rigidBody.velocity;
-        // z is set to -1 before the later zeroing. The Update guard that clamps backwards z only
-        // skips the Fall method, not the Falling state.
+        // z is set to -1 before the later zeroing.
         fallVelocity.z = -1;
         rigidBody.velocity = fallVelocity;
         StartCoroutine(guiControl.TrickDone(false));

@@ -309,8 +309,8 @@ public class Player3 : MonoBehaviour {
                 icon.transform.position = clampedPosition;
             }
             // Stops the rider from drifting backwards uphill by cutting any negative z velocity.
-            // This runs in every state except the one being compared.
-            if (command != new System.Action(this.Fall)) {
+            // This runs in every state except Falling.
+            if (command != new System.Action(this.Falling)) {
                 if (rigidBody.velocity.z <= 0) {
                     var velocity = rigidBody.velocity;
                     velocity.z = 0;
@@ -760,7 +760,7 @@ public class Player3 : MonoBehaviour {
     }
     
     public virtual void OnTriggerEnter(Collider hit) {
-        if (hit.gameObject.tag == "grindable") {
+        if (hit.gameObject.tag == "grindable" && command != new System.Action(this.Falling) && command != new System.Action(this.Hover)) {
             command = new System.Action(this.Grinding);
         }
         return;

@@ -132,7 +132,7 @@ public class SubLevelPool : MonoBehaviour
             // all are active.
             if (availableSubs.Count > 0)
             {
-                object coerce3 = availableSubs[UnityEngine.Mathf.FloorToInt((float)((double)UnityEngine.Random.value * (double)availableSubs.Count))];
+                object coerce3 = availableSubs[UnityEngine.Mathf.FloorToInt((float)((double)UnityEngine.Random.value * (double)(availableSubs.Count - 0.1f)))];
                 if (!(coerce3 is SubLevel))
                 {
                     coerce3 = RuntimeServices.Coerce(coerce3, typeof(SubLevel));

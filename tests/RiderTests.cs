@@ -97,6 +97,7 @@ public class RiderTests : Session
         Play("hold UpArrow", "run 5");
         Assert.True(Player.doll.active);
         Assert.Equal(500, Hud.score);
+        GrindTrigger(Rider);
         Play("release UpArrow", "run 2.1");
         Assert.False(Player.doll.active);
         Assert.Equal(0f, At(Rider).x);

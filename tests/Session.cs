@@ -74,6 +74,17 @@ public abstract class Session
         return piece;
     }
 
+    /// <summary>A grindable trigger, 4 units on a side, round a racer.</summary>
+    protected static void GrindTrigger(GameObject racer)
+    {
+        GameObject zone = new GameObject("Grind Trigger");
+        zone.tag = "grindable";
+        zone.transform.position = At(racer);
+        BoxCollider box = zone.AddComponent<BoxCollider>();
+        box.size = Vector3.one * 4f;
+        box.isTrigger = true;
+    }
+
     protected static void Put(GameObject g, float x, float y, float z) => g.transform.position = new Vector3(x, y, z);
 
     protected static Vector3 At(GameObject g) => g.transform.position;

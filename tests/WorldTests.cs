@@ -50,6 +50,7 @@ public class WorldTests : Session
             Assert.True(Hud.HoverBoard.active);
             Play("run 3");
             Assert.True(At(Rider).y > 4f);
+            GrindTrigger(Rider);
             Play("run 7");
             Assert.Equal("Cam Target", Camera.main.GetComponent<SmoothFollow>().target.name);
             Assert.False(Player.hoverBoard.active);
@@ -136,10 +137,15 @@ public class WorldTests : Session
     public void HoldingUpRidesToTheFinishAndTheTitleShowsTheRank()
     {
         Boot("title");
-        Play("click level1", "run 0.2", "click continue", "hold UpArrow", "run 180");
+        Play("click level1", "run 0.2", "click continue", "hold UpArrow");
+        for (int steps = 0; steps < 1800 && !Player.finished; steps++)
+        {
+            Play("run 0.1");
+        }
         Assert.True(Player.finished);
-        Assert.Equal(0f, Rider.rigidbody.velocity.z, 1);
         int place = Rivals.Count(r => At(r.gameObject).z > At(Rider).z) + 1;
+        Play("run 30");
+        Assert.Equal(0f, Rider.rigidbody.velocity.z, 1);
         Assert.Equal("YOU PLACE\n" + new[] { "1ST", "2ND" }[place - 1] + "\nWITH SCORE " + Hud.score, Text("Finish/Place"));
         Assert.Equal(place == 1, Hudpart("Finish/Next Level").active);
         Play("click backtomenu", "run 0.1");
@@ -196,6 +202,10 @@ public class WorldTests : Session
         Put(behind.gameObject, 0f, 0.5f, At(Rider).z - 50f);
         Play("run 1");
         Assert.True(At(behind.gameObject).z > At(Rider).z - 45f);
+        behind.Fall();
+        GrindTrigger(behind.gameObject);
+        Play("run 2.1");
+        Assert.False(behind.doll.active);
         AI finished = Rivals[1];
         finished.finished = true;
         Play("run 3");
